@@ -37,7 +37,7 @@ namespace WELROTRO.DownloadImageHelper
 				for( int i=0; i<nativeSegments.cSegments; i++ ) 
 				{
 					IMAGE_SEGMENT seg = (IMAGE_SEGMENT)Marshal.PtrToStructure(
-						new IntPtr( nativeSegments.pSegments.ToInt32() + i * Marshal.SizeOf(typeof(IMAGE_SEGMENT))), 
+						new IntPtr( nativeSegments.pSegments.ToInt64() + i * Marshal.SizeOf(typeof(IMAGE_SEGMENT))), 
 						typeof(IMAGE_SEGMENT));
 					_segments.AddSegment(new ImageSegment(seg));
 				}
@@ -119,7 +119,7 @@ namespace WELROTRO.DownloadImageHelper
 				{
 					IMAGE_SEGMENT nativeSeg = segment.AsNativeSegment;
 					int segSize = Marshal.SizeOf(typeof(IMAGE_SEGMENT));
-					IntPtr source = new IntPtr(image.pSegments.ToInt32() + nativeOffset * segSize );
+					IntPtr source = new IntPtr(image.pSegments.ToInt64() + nativeOffset * segSize );
 					IMAGE_SEGMENT dest = (IMAGE_SEGMENT)Marshal.PtrToStructure(source, typeof(IMAGE_SEGMENT));
 					dest.cbData = nativeSeg.cbData;
 					dest.loc.addrSpace = nativeSeg.loc.addrSpace;
@@ -143,12 +143,12 @@ namespace WELROTRO.DownloadImageHelper
 				// Get memory for the number of procedures + clsid
 				IntPtr handle = Marshal.AllocHGlobal( (int)(_procedures.Count * Procedure.MaxProcedureLength + Procedure.SizeofInterpreterCLSID));
 				
-				IntPtr nextWriteLocaiton = new IntPtr(handle.ToInt32());
+				IntPtr nextWriteLocaiton = new IntPtr(handle.ToInt64());
 				// Write the CLSID first
 				Marshal.Copy(Procedure.Adm1InterpreterClass.ToByteArray(), 0, nextWriteLocaiton, (int)Procedure.SizeofInterpreterCLSID );
 				
 				// Write the procedures
-				int nextBufferLocation = nextWriteLocaiton.ToInt32() + (int)Procedure.SizeofInterpreterCLSID;
+				long nextBufferLocation = nextWriteLocaiton.ToInt64() + (int)Procedure.SizeofInterpreterCLSID;
 				for(int i=0; i<_procedures.Count; i++) 
 				{
 					Procedure p = (Procedure)_procedures[i];

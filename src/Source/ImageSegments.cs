@@ -50,7 +50,7 @@ namespace WELROTRO.DownloadImageHelper
 			for( int i=0; i<nativeSegments.cSegments; i++ ) 
 			{
 				IMAGE_SEGMENT seg = (IMAGE_SEGMENT)Marshal.PtrToStructure(
-					new IntPtr( nativeSegments.pSegments.ToInt32() + i * Marshal.SizeOf(typeof(IMAGE_SEGMENT))), 
+					new IntPtr( nativeSegments.pSegments.ToInt64() + i * Marshal.SizeOf(typeof(IMAGE_SEGMENT))), 
 					typeof(IMAGE_SEGMENT));
 				ImageSegment.CleanupNative(seg);					
 			}
