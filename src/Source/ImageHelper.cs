@@ -67,7 +67,7 @@ namespace WELROTRO.DownloadImageHelper
 						nativeProcedures.RemoteRead(out value, 1, out bytesRead);
 						nextChunk[i] = value;
 					}
-					_procedures.Add(new Procedure(nextChunk));
+					if(bytesRead > 0) _procedures.Add(new Procedure(nextChunk));
 					
 					// Check to see if we hit the end. 
 				} while(bytesRead > 0) ;
