@@ -393,7 +393,7 @@ namespace WELROTRO.DownloadImageHelper
 			procData[1] = propertyID;
 			procData[2] = (byte)((start >> 8) & 0x00FF);
 			procData[3] = (byte)(start & 0x00FF);
-			procData[4] = GetDataCount(data, 5);
+			procData[4] = GetDataCount(data, 6);
 			CopyDataWithTargetOffset(data, procData, 5);
 
 			Procedure procedure = new Procedure(EibAdm1Codes.ADM1_PropWrite, procData);
@@ -415,7 +415,7 @@ namespace WELROTRO.DownloadImageHelper
 			procData[1] = propertyID;
 			procData[2] = (byte)((start >> 8) & 0x00FF);
 			procData[3] = (byte)(start & 0x00FF);
-			procData[4] = GetDataCount(data, 5);
+			procData[4] = GetDataCount(data, 6);
 			CopyDataWithTargetOffset(data, procData, 5);
 
 			Procedure procedure = new Procedure(EibAdm1Codes.ADM1_PropWriteVerify, procData);
@@ -437,7 +437,7 @@ namespace WELROTRO.DownloadImageHelper
 			procData[1] = propertyID;
 			procData[2] = (byte)((start >> 8) & 0x00FF);
 			procData[3] = (byte)(start & 0x00FF);
-			procData[4] = GetDataCount(data, 5);
+			procData[4] = GetDataCount(data, 6);
 			CopyDataWithTargetOffset(data, procData, 5);
 
 			Procedure procedure = new Procedure(EibAdm1Codes.ADM1_PropCompare, procData);
@@ -1050,7 +1050,7 @@ namespace WELROTRO.DownloadImageHelper
 			procData[0] = c_nvt_size;
 			procData[1] = objectIndex;
 			procData[2] = propertyID;
-			procData[3] = GetDataCount(data, 4);
+			procData[3] = GetDataCount(data, 6);
 			CopyDataWithTargetOffset(data, procData, 4);
 
 			Procedure procedure = new Procedure(EibAdm1ExtendedCodes.ADM1_InvokeFunctionPropDirect, procData);
