@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.InteropServices;
 using WELROTRO.Interop.EtecHawk;
 using Xunit;
 
@@ -38,6 +39,37 @@ namespace WELROTRO.DownloadImageHelper.Tests
 			Assert.Empty(attached.Procedures);
 			Assert.Null(attached.FindImageSegment(new ResourceLocation(ADDRESS_SPACE.ADDRESS_SPACE_ABSOLUTE, 0x4003)));
 			Assert.Null(attached.CreateProcedureStream());
+		}
+
+		[Fact]
+		public void AttachRefusesAStreamOfAnotherInterpreter()
+		{
+			IntPtr block = Marshal.AllocHGlobal(16);
+			Marshal.Copy(Guid.NewGuid().ToByteArray(), 0, block, 16);
+			IStream stream;
+			Assert.Equal(0, ImageHelper.CreateStreamOnHGlobal(block, true, out stream));
+
+			Assert.Throws<NotSupportedException>(() => new ImageHelper().Attach(new IMAGE_SEGMENTS(), stream));
+		}
+
+		[Fact]
+		public void ProceduresKeepTheOrderTheyWereEditedInto()
+		{
+			Procedure connect = Procedure.CreateConnectProcedure();
+			Procedure write = Procedure.CreateWriteProcedure(0x4000, 0x4003);
+			Procedure end = Procedure.CreateEndProcedure();
+			Procedure restart = Procedure.CreateRestartProcedure();
+			ImageHelper image = new ImageHelper();
+			image.AddProcedure(connect);
+			image.AddProcedure(end);
+			image.InsertProcedure(1, write);
+			image.InsertProcedure(0, restart);
+			image.RemoveProcedureByIndex(0);
+			image.AddProcedure(restart);
+			image.RemoveProcedure(restart);
+
+			Assert.Equal(new object[] { connect, write, end }, image.Procedures.ToArray());
+			Assert.Throws<NotSupportedException>(() => image.Procedures.Add(restart));
 		}
 	}
 }
