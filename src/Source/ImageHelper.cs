@@ -143,12 +143,11 @@ namespace WELROTRO.DownloadImageHelper
 				// Get memory for the number of procedures + clsid
 				IntPtr handle = Marshal.AllocHGlobal( (int)(_procedures.Count * Procedure.MaxProcedureLength + Procedure.SizeofInterpreterCLSID));
 				
-				IntPtr nextWriteLocaiton = new IntPtr(handle.ToInt64());
 				// Write the CLSID first
-				Marshal.Copy(Procedure.Adm1InterpreterClass.ToByteArray(), 0, nextWriteLocaiton, (int)Procedure.SizeofInterpreterCLSID );
+				Marshal.Copy(Procedure.Adm1InterpreterClass.ToByteArray(), 0, handle, (int)Procedure.SizeofInterpreterCLSID );
 				
 				// Write the procedures
-				long nextBufferLocation = nextWriteLocaiton.ToInt64() + (int)Procedure.SizeofInterpreterCLSID;
+				long nextBufferLocation = handle.ToInt64() + Procedure.SizeofInterpreterCLSID;
 				for(int i=0; i<_procedures.Count; i++) 
 				{
 					Procedure p = (Procedure)_procedures[i];
