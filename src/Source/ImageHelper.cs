@@ -160,7 +160,7 @@ namespace WELROTRO.DownloadImageHelper
 				// Generate the IStream wrapper
 				stat = CreateStreamOnHGlobal(handle, true, out retVal);
 
-				if(stat != 0) 
+				if(stat != HResults.S_OK) 
 				{
 					Marshal.FreeHGlobal(handle);
 					Marshal.ThrowExceptionForHR(stat);
