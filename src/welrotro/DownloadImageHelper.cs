@@ -743,7 +743,7 @@ namespace WELROTRO.DownloadImageHelper
 		{
 			byte[] data = new byte[5];
 			
-			data[0] = (byte)0x00; // type 00 means 64 KB LOAD_IMAGE_MEMORY
+			data[0] = 0x00; // type 00 means 64 KB LOAD_IMAGE_MEMORY
 			data[1] = (byte)((startAddress & 0x00FF00) >> 8);
 			data[2] = (byte)(startAddress & 0x0000FF);
 			data[3] = (byte)((endAddress & 0x00FF00) >> 8);
@@ -762,7 +762,7 @@ namespace WELROTRO.DownloadImageHelper
 		{
 			byte[] data = new byte[7];
 			
-			data[0] = (byte)0x03; // type 03 means LOAD_USER_MEMORY
+			data[0] = 0x03; // type 03 means LOAD_USER_MEMORY
 			data[1] = (byte)((startAddress & 0x00FF00) >> 8);
 			data[2] = (byte)(startAddress & 0x0000FF);
 			data[3] = (byte)((endAddress & 0x00FF00) >> 8);
@@ -783,7 +783,7 @@ namespace WELROTRO.DownloadImageHelper
 		{
 			byte[] data = new byte[9];
 			
-			data[0] = (byte)0x03; // type 03 means LOAD_USER_MEMORY
+			data[0] = 0x03; // type 03 means LOAD_USER_MEMORY
 			//so that we can use the same routine that we used for LOAD_USER_MEMORY
 			data[1] = (byte)((startAddress & 0x00FF00) >> 8);
 			data[2] = (byte)(startAddress & 0x0000FF);
